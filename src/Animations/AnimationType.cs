@@ -1,0 +1,9 @@
+namespace Animations
+{
+    public enum AnimationType
+    {
+        Idle,
+        GuardSalute,
+        Dance
+    }
+}

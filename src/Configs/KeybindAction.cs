@@ -1,0 +1,10 @@
+namespace Configs
+{
+    public enum KeybindAction
+    {
+        SkinRadial,
+        AnimationRadial,
+        Scan,
+        Copy
+    }
+}

@@ -1,0 +1,5 @@
+public enum HoverableAnimType
+{
+    None,
+    Scale
+}

@@ -1,0 +1,10 @@
+namespace Player
+{
+    public enum SkinType
+    {
+        Player,
+        Commoner,
+        Cook,
+        Racoon
+    }
+}

@@ -1,0 +1,8 @@
+namespace Radial
+{
+    public enum RadialButtonType
+    {
+        Skin,
+        Animation
+    }
+}
