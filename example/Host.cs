@@ -24,6 +24,7 @@ public class Host
     static readonly string[] Actions = { "Move", "Look", "Jump", "Sprint", "Scan", "Copy", "RadialSkin", "RadialAnimation" };
 
     static bool ranBefore;
+    public readonly GameScenes Scenes;
 
     public Host()
     {
@@ -35,7 +36,8 @@ public class Host
             PlayerLoopHelper.Initialize(ref loop);
         }
         ranBefore = true;
-        new GameScenes().Register();
+        Scenes = new GameScenes();
+        Scenes.Register();
         Engine.Start();
     }
 

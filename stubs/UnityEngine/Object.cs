@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name { get; set; }
+        public virtual string name { get; set; }
         internal bool destroyed;
 
         static bool Alive(Object o) => o is not null && !o.destroyed;
@@ -130,7 +130,8 @@ namespace UnityEngine
         public string tag => gameObject.tag;
         internal bool awoken, started, enabledCalled;
 
-        internal virtual void Attach(GameObject go) { gameObject = go; name = go.name; }
+        public override string name { get => gameObject.name; set => gameObject.name = value; }
+        internal virtual void Attach(GameObject go) => gameObject = go;
         public bool CompareTag(string t) => gameObject.CompareTag(t);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
