@@ -44,7 +44,7 @@ namespace UnityEngine
         /// <summary>Starts the game as Unity's player does: runtime initializers, build scene 0, focus.</summary>
         public static void Start()
         {
-            foreach (var m in Assemblies().SelectMany(SafeTypes).SelectMany(t => t.GetMethods(All))
+            foreach (var m in Assemblies().SelectMany(a => a.GetTypes()).SelectMany(t => t.GetMethods(All))
                          .Where(m => m.IsStatic && m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))))
                 m.Invoke(null, null);
             running = true;
@@ -66,11 +66,6 @@ namespace UnityEngine
                     todo.Push(Assembly.Load(r));
             }
             return seen.Values.Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "UnityEngine"));
-        }
-
-        static IEnumerable<Type> SafeTypes(Assembly a)
-        {
-            try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
         }
 
         /// <summary>Runs one frame of the given unscaled length through every phase of the player loop.</summary>
@@ -170,7 +165,7 @@ namespace UnityEngine
         {
             var go = o as GameObject ?? ((Component)o).gameObject;
             if (!running || building || go.asset || !go.activeInHierarchy) return;
-            var list = o is Component c ? new List<Component> { c } : (children ? go.Tree() : new[] { go }).SelectMany(g => g.components).ToList();
+            var list = o is Component c ? new List<Component> { c } : (children ? go.Tree(true) : new[] { go }).SelectMany(g => g.components).ToList();
             foreach (var b in list.OfType<Behaviour>().Where(b => !b.awoken))
             {
                 b.awoken = true;
@@ -183,7 +178,7 @@ namespace UnityEngine
         {
             if (!running || building || go.asset) return;
             if (nowActive) { Awaken(go); return; }
-            foreach (var b in go.Tree().SelectMany(g => g.components).OfType<Behaviour>().Where(b => b.awoken && b.enabled))
+            foreach (var b in go.Tree(true).SelectMany(g => g.components).OfType<Behaviour>().Where(b => b.awoken && b.enabled))
                 Send(b, "OnDisable", null);
         }
 

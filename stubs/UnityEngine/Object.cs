@@ -92,7 +92,8 @@ namespace UnityEngine
             Tree().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components).OfType<T>()
                 .Where(c => !((Component)(object)c).destroyed).ToArray();
 
-        internal IEnumerable<GameObject> Tree() => new[] { this }.Concat(transform.children.SelectMany(t => t.gameObject.Tree()));
+        internal IEnumerable<GameObject> Tree(bool activeOnly = false) => new[] { this }.Concat(transform.children
+            .Where(t => !activeOnly || t.gameObject.activeSelf).SelectMany(t => t.gameObject.Tree(activeOnly)));
 
         public void SendMessage(string methodName, object value)
         {
@@ -101,8 +102,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => Engine.Live().FirstOrDefault(g => g.name == name);
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            Engine.objects.Where(g => !g.asset && g.tag == tag && g.activeInHierarchy).ToArray();
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live().Where(g => g.tag == tag).ToArray();
 
         internal GameObject CloneInto(Transform parent, Dictionary<object, object> map)
         {
@@ -114,6 +114,7 @@ namespace UnityEngine
             foreach (var c in components.Where(c => c is not Transform && !c.destroyed))
             {
                 var copy = (Component)c.CloneShallow();
+                (copy.awoken, copy.started) = (false, false);
                 copy.Attach(go);
                 go.components.Add(copy);
                 map[c] = copy;
@@ -128,10 +129,10 @@ namespace UnityEngine
         public GameObject gameObject { get; private set; }
         public Transform transform => gameObject.transform;
         public string tag => gameObject.tag;
-        internal bool awoken, started, enabledCalled;
+        internal bool awoken, started;
 
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        internal virtual void Attach(GameObject go) => gameObject = go;
+        internal void Attach(GameObject go) => gameObject = go;
         public bool CompareTag(string t) => gameObject.CompareTag(t);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
