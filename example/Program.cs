@@ -11,7 +11,7 @@ while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         var shown = host.Run(line);
         if (shown.Length > 0) Console.WriteLine(shown);
     }
-    catch (Exception e) when (e is ArgumentException or FormatException or IndexOutOfRangeException)
+    catch (Exception e) when (e is ArgumentException or FormatException or IndexOutOfRangeException or System.Reflection.TargetInvocationException)
     {
         Console.WriteLine(e.Message);
     }
