@@ -1,5 +1,5 @@
 // Stand-in for PrimeTween: tweens that ease a target's value each frame on scaled or unscaled time,
-// sequences that group them, and awaiting either.
+// sequences that group them, and awaiting a tween.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,7 +46,6 @@ namespace PrimeTween
     public struct Tween
     {
         internal TweenData data;
-        public bool isAlive => data != null && !data.done;
         public void Stop() => data?.Finish(false);
         public TweenAwaiter GetAwaiter() => new() { data = data };
 
@@ -167,6 +166,5 @@ namespace PrimeTween
             return this;
         }
 
-        public TweenAwaiter GetAwaiter() => new() { data = data };
     }
 }

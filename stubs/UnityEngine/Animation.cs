@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => info;
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public void Update(float deltaTime) => info.normalizedTime += deltaTime * speed;
 
         internal static void Step()

@@ -39,11 +39,6 @@ namespace UnityEngine
         public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
-        {
-            var d = target - current;
-            return d.magnitude <= maxDelta ? target : current + d / d.magnitude * maxDelta;
-        }
         public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
         public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
     }
@@ -138,7 +133,6 @@ namespace UnityEngine
         public const float Deg2Rad = MathF.PI / 180f, Rad2Deg = 180f / MathF.PI;
         public static bool Approximately(float a, float b) => MathF.Abs(a - b) < 1e-6f;
         public static float Clamp01(float v) => Math.Clamp(v, 0f, 1f);
-        public static float Min(float a, float b) => Math.Min(a, b);
         public static int Min(int a, int b) => Math.Min(a, b);
         public static float Repeat(float t, float length) => t - MathF.Floor(t / length) * length;
     }
@@ -147,7 +141,6 @@ namespace UnityEngine
     {
         static readonly System.Random rng = new();
         public static int Range(int minInclusive, int maxExclusive) => rng.Next(minInclusive, maxExclusive);
-        public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
     }
 
     // Values that UniTask's equality comparers name; nothing here computes with them.
