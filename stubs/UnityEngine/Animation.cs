@@ -38,7 +38,7 @@ namespace UnityEngine
 
         internal static void Step()
         {
-            foreach (var a in Engine.Live().SelectMany(g => g.components.OfType<Animator>()).Where(a => a.enabled).ToList())
+            foreach (var a in Engine.Components<Animator>().Where(a => a.enabled))
                 a.Update(Time.deltaTime);
         }
     }
@@ -73,7 +73,7 @@ namespace UnityEngine.AI
 
         internal static void Step()
         {
-            foreach (var a in Engine.Live().SelectMany(g => g.components.OfType<NavMeshAgent>()).ToList())
+            foreach (var a in Engine.Components<NavMeshAgent>())
             {
                 if (!a.isActiveAndEnabled || a.isStopped || a.destination is not { } d || a.remainingDistance <= a.stoppingDistance) continue;
                 var from = a.transform.position;

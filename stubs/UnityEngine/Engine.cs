@@ -107,8 +107,10 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> Live() => objects.Where(g => !g.asset && g.activeInHierarchy).ToList();
 
-        static IEnumerable<MonoBehaviour> Scripts() =>
-            Live().SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled && b.awoken && !b.destroyed).ToList();
+        /// <summary>The components of one kind on the active objects of the loaded scenes.</summary>
+        internal static List<T> Components<T>() => Live().SelectMany(g => g.components.OfType<T>()).ToList();
+
+        static IEnumerable<MonoBehaviour> Scripts() => Components<MonoBehaviour>().Where(b => b.enabled && b.awoken && !b.destroyed).ToList();
 
         static void ScriptsUpdate()
         {

@@ -38,8 +38,7 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         internal static readonly HashSet<(Collider, Collider)> touching = new();
 
-        static IEnumerable<Collider> Active() =>
-            Engine.Live().SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed);
+        static IEnumerable<Collider> Active() => Engine.Components<Collider>().Where(c => c.enabled && !c.destroyed);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) =>
             Cast(ray.origin, ray.direction, maxDistance, DefaultRaycastLayers, out hitInfo);
