@@ -35,6 +35,13 @@ public class RuleTests : Game
     }
 
     [Fact]
+    public void ChaseDuringItsSaluteStillLetsThePatrolLoopAgain()
+    {
+        Play("wait 0.1", "goto 20 6", "wait 1.9", "goto 20 14", "wait 0.2", "goto 20 70", "wait 36");
+        Assert.InRange(Get<PatrollingGuardController>("PatrollingGuard").CurrentPatrolToken, 2, int.MaxValue);
+    }
+
+    [Fact]
     public void CopiedClipCannotBeCopiedAgain()
     {
         Play("wait 0.1", "goto 20 6", "aim BasicGuard", "Scan", "wait 0.3", "Copy", "Copy", "wait 0.1");

@@ -194,9 +194,9 @@ namespace NPCs {
                 ToReturn();
                 agent.speed = walkSpeed;
                 agent.SetDestination(startingPosition);
-
-                // The restart happens only if the guard is already within 0.5 units of the start;
-                // farther away it just walks back and no later frame starts the patrol again.
+                // The walk back ends as the walk to the idle point does: it idles at the start,
+                // then starts the next loop; within 0.5 units of the start it restarts at once.
+                currentPatrolState = PatrolState.WalkingToIdle;
                 if (Vector3.Distance(transform.position, startingPosition) <= 0.5f) {
                     transform.rotation = startingRotation;
                     StartPatrol();
