@@ -10,10 +10,11 @@ public class ExitArea : MonoBehaviour
     private void OnTriggerEnter(Collider other)
     {
         if(other.CompareTag("Player"))
+        {
             playerInside = true;
-        
-        // Skipped when no GameManager instance exists, so the scene stays loaded.
-        GameManager.Instance?.ToScene(toSceneIndex);
+            // Skipped when no GameManager instance exists, so the scene stays loaded.
+            GameManager.Instance?.ToScene(toSceneIndex);
+        }
     }
     
     private void OnTriggerExit(Collider other)

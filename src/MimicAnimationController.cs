@@ -66,7 +66,7 @@ public class MimicAnimationController : MonoBehaviour
         
         animationName = GetAnimationName(AnimationType.Idle);
         // Returns the layer to the locomotion blend state.
-        animator.Play(animationName, 0, 0f);
+        if (animator != null) animator.Play(animationName, 0, 0f);
     }
 
     private string GetAnimationName(AnimationType animationType)

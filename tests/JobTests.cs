@@ -34,6 +34,9 @@ public class JobTests : Game
         Assert.Equal(1f, Time.timeScale);
         Assert.Empty(Toasts());
 
+        Host.Find("ExitArea").SendMessage("OnTriggerEnter", Get<Collider>("BasicGuard"));
+        Play("wait 0.1");
+        Assert.Equal("Dungeon", SceneManager.GetActiveScene().name);
         Play("goto 0 -10", "wait 0.1");
         Assert.Equal("Castle", SceneManager.GetActiveScene().name);
         Play("call GameManager ToScene 1", "wait 0.1");
@@ -101,7 +104,7 @@ public class JobTests : Game
         Assert.EndsWith("to scan\nPress <size=150%><sprite name=\"gamepad_Copy\"/></size> to copy the animation", hints.text);
 
         KeybindHintManager.Instance.AddKeybindHints(new[] { KeybindAction.Scan });
-        Assert.Equal("Press <size=150%><sprite name=\"gamepad_Scan\"/></size> to scan\n", hints.text);
+        Assert.Equal("Press <size=150%><sprite name=\"gamepad_Scan\"/></size> to scan", hints.text);
         Play("call Canvas HideKeybindHint");
         Assert.Equal("", hints.text);
         Assert.False(Host.Find("Canvas").transform.GetChild(0).gameObject.activeSelf);
@@ -119,6 +122,8 @@ public class JobTests : Game
         Assert.True(Config.Snapshots[1].IsAnimationUnlocked);
         Assert.Contains("Animation Copied: Salute", Toasts());
         Assert.True(Get<Button>("AnimationSlot1").interactable);
+        Config.UnlockAnimation(Config.Snapshots[3]);
+        Assert.False(Get<Button>("SkinSlot3").interactable);
 
         Play("Scan", "wait 0.3");
         Assert.Equal(0f, Get<CanvasGroup>("ScanView").alpha);
@@ -165,6 +170,9 @@ public class JobTests : Game
         Play("call Player UnlockSkin Racoon");
         Assert.True(Config.Snapshots[3].IsSkinUnlocked);
         Assert.True(Get<Button>("SkinSlot3").interactable);
+
+        Play("call Player ChangeSkin Cook", "wait 0.2", "call Player ChangeSkin Racoon", "wait 1");
+        Assert.Null(GameObject.Find("HumanoidRig"));
     }
 
     [Fact]

@@ -96,7 +96,7 @@ namespace Managers
                 var keybindText = GenerateKeybindIconText(keybid);
 
                 // Append to the displayed text
-                text.text += keybindText + "\n";
+                text.text += (text.text != string.Empty ? "\n" : "") + keybindText;
 
                 // Update the active keybinds
                 _activeKeybinds.Add(action);

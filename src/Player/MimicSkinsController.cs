@@ -124,6 +124,8 @@ namespace Player
             }
             
             await UniTask.Delay(TimeSpan.FromSeconds(.5f));
+            // A later change made during the delay takes over: this one shows nothing.
+            if (activeSkinType != skinType) { Destroy(effect); return; }
 
             Tween.ShakeCamera(Camera.main, 100f, 1f, 0.1f);
             

@@ -50,6 +50,7 @@ namespace Radial
         private GameObject[] _meshInstances;
         private Renderer[][] _meshRenderers;
         
+        private GameObject _createdCameraObject;
         private GameObject _player;
         private MimicSkinsController _playerSkinsController;
         private MimicAnimationController _playerAnimationController;
@@ -143,8 +144,8 @@ namespace Radial
         private void OnClipUnlocked(AnimationSnapshotConfig.AnimationSnapshot cfg)
         {
             // The Unity null check catches a destroyed component that is still subscribed to the
-            // config events.
-            if (this == null || buttons == null)
+            // config events. A Skin menu receives this event too and ignores it.
+            if (this == null || buttons == null || type != RadialButtonType.Animation)
             {
                 return;
             }
@@ -193,7 +194,7 @@ namespace Radial
 
             if (renderCamera == null)
             {
-                var camGo = new GameObject("RadialMenuRenderCamera");
+                var camGo = _createdCameraObject = new GameObject("RadialMenuRenderCamera");
                 renderCamera = camGo.AddComponent<Camera>();
                 renderCamera.clearFlags = CameraClearFlags.SolidColor;
                 renderCamera.backgroundColor = new Color(0, 0, 0, 0);
@@ -263,13 +264,13 @@ namespace Radial
                     if (type == RadialButtonType.Animation)
                     {
                         defaultState = snapshot!.AnimationStateName;
-                        // Read but not used. The pose is sampled at normalized time 0.
+                        // The pose is sampled this many seconds into the clip.
                         var time = snapshot.SnapshotTimeInSeconds;
                         newAnimator.Play(defaultState, 0, 0);
-                        // Freezes the animation on its first frame. Update(0) applies that pose
-                        // right away so the first render isn't the bind pose.
+                        // Update(time) applies that pose right away so the first render isn't the
+                        // bind pose, then speed 0 freezes the animation on it.
+                        newAnimator.Update(time);
                         newAnimator.speed = 0f;
-                        newAnimator.Update(0f);
                     }
                     else {
                         newAnimator.Play(defaultState);
@@ -416,10 +417,7 @@ namespace Radial
                     var button = buttons[i];
                     if (button != null)
                     {
-                        int copyIndex = i;
-                        // A new lambda is a different delegate, so this doesn't remove the
-                        // listener added in Start.
-                        button.onClick.RemoveListener(() => OnButtonClicked(copyIndex));
+                        button.onClick.RemoveAllListeners();
                     }
                 }
             }
@@ -430,11 +428,16 @@ namespace Radial
                 {
                     if (rt != null)
                     {
-                        // Release frees the GPU memory but doesn't destroy the RenderTexture
-                        // object.
+                        // Release frees the GPU memory; Destroy removes the RenderTexture object.
                         rt.Release();
+                        Destroy(rt);
                     }
                 }
+            }
+
+            if (_createdCameraObject != null)
+            {
+                Destroy(_createdCameraObject);
             }
 
             if (_meshInstances != null)

@@ -187,6 +187,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object o)
         {
             if (o is null || o.destroyed) return;
+            if (o is not GameObject && o is not Component) { o.destroyed = true; return; }
             var go = o as GameObject;
             var parts = go != null ? go.Tree().SelectMany(g => g.components).ToList() : new List<Component> { (Component)o };
             foreach (var b in parts.OfType<Behaviour>().Where(b => b.awoken))

@@ -25,7 +25,7 @@ namespace UnityEngine.Events
     {
         readonly List<Action> listeners = new();
         public void AddListener(Action call) => listeners.Add(call);
-        public void RemoveListener(Action call) => listeners.Remove(call);
+        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() => listeners.ToList().ForEach(l => l());
     }
 }
