@@ -29,17 +29,17 @@ namespace Managers
         public void AddKeybindHint(KeybindAction action)
         {
             // Retrieve keybind from the configuration
-            config.KeyBinds.TryGetValue(action, out var keybid);
+            config.KeyBinds.TryGetValue(action, out var keybind);
             // Actions missing from the config are skipped silently, so no hint line is added for
             // them.
-            if (keybid == null) return;
+            if (keybind == null) return;
 
             // Check if the keybind is already displayed
             if (_activeKeybinds.Contains(action))
                 return;
 
             // Generate keybind text
-            var keybindText = GenerateKeybindIconText(keybid);
+            var keybindText = GenerateKeybindIconText(keybind);
 
             // Append to the displayed text
             if (text.text != string.Empty)
@@ -85,15 +85,15 @@ namespace Managers
             foreach (var action in actions)
             {
                 // Retrieve keybind from the configuration
-                config.KeyBinds.TryGetValue(action, out var keybid);
-                if (keybid == null) continue;
+                config.KeyBinds.TryGetValue(action, out var keybind);
+                if (keybind == null) continue;
 
                 // Check if the keybind is already displayed
                 if (_activeKeybinds.Contains(action))
                     continue;
 
                 // Generate keybind text
-                var keybindText = GenerateKeybindIconText(keybid);
+                var keybindText = GenerateKeybindIconText(keybind);
 
                 // Append to the displayed text
                 text.text += (text.text != string.Empty ? "\n" : "") + keybindText;

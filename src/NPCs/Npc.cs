@@ -63,7 +63,7 @@ namespace NPCs {
         public Outline OutlineComponent => outline;
 
         [Header("Player Reference")]
-        protected Player.MimicSkinsController am;
+        protected Player.MimicSkinsController playerSkinsController;
         protected MimicAnimationController playerAnimationController;
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace NPCs {
         /// </summary>
         protected virtual void Start() {
             var playerObject = GameObject.FindGameObjectWithTag("Player");
-            am = playerObject.GetComponent<Player.MimicSkinsController>();
+            playerSkinsController = playerObject.GetComponent<Player.MimicSkinsController>();
             playerAnimationController = playerObject.GetComponent<MimicAnimationController>();
             agent = GetComponent<NavMeshAgent>();
 
