@@ -44,11 +44,11 @@ public class PlayerExtendedController : MonoBehaviour
         {
             // One second before the death clip and one more before game over. That is 2 s with an
             // animator and 1 s without.
-            await UniTask.Delay((int)(1 * 1000.0f));
+            await UniTask.Delay(1000);
             animator.Play("Death");
         }
 
-        await UniTask.Delay((int)(1 * 1000.0f));
+        await UniTask.Delay(1000);
         
         // A GameManager instance must exist by now.
         GameManager.Instance.GameOver();

@@ -123,8 +123,7 @@ namespace NPCs {
             // Turning the bubble canvas to the camera's rotation keeps the text readable from any
             // view angle.
             if (uiCanvas != null && mainCamera != null) {
-                Quaternion cameraRotation = Camera.main.transform.rotation;
-                uiCanvas.rotation = cameraRotation;
+                uiCanvas.rotation = Camera.main.transform.rotation;
             }
         }
 

@@ -122,7 +122,7 @@ namespace Player
             // The tween reads the state before flipping it, so the target values are the reverse
             // of the current state. The flip happens only on completion, so a second press during
             // the 0.15 s fade targets the same direction again.
-            Sequence.Create(1, Sequence.SequenceCycleMode.Restart, Ease.Linear, true, default)
+            Sequence.Create(useUnscaledTime: true)
                 .Group(Tween.Alpha(_canvasGroup, _isScanActive ? 0f : 1f, duration: 0.15f, useUnscaledTime: true))
                 .Group(Tween.Scale(scanView.transform, _isScanActive ? Vector3.one : Vector3.one * 1.05f, duration: 0.15f, useUnscaledTime: true))
                 .OnComplete(

@@ -183,10 +183,9 @@ namespace Radial
 
         private void SetupMeshRendering()
         {
-            var animationSnapshotConfigCopy = animationSnapshotConfig;
             // Only as many previews as both the snapshots and the raw images allow. Buttons beyond
             // that get no preview.
-            int count = Mathf.Min(animationSnapshotConfigCopy.Snapshots.Count, rawImages.Length);
+            int count = Mathf.Min(animationSnapshotConfig.Snapshots.Count, rawImages.Length);
             
             _renderTextures = new RenderTexture[count];
             _meshInstances = new GameObject[count];
@@ -225,14 +224,14 @@ namespace Radial
                         break;
                     
                     case RadialButtonType.Animation:
-                        var snapshot = animationSnapshotConfigCopy.Snapshots[i];
+                        var snapshot = animationSnapshotConfig.Snapshots[i];
                         text.text = snapshot.AnimationStateName;
                         break;
                 }
 
                 if (rawImages != null && i < rawImages.Length)
                 {
-                    var snapshot = animationSnapshotConfigCopy.Snapshots[i];
+                    var snapshot = animationSnapshotConfig.Snapshots[i];
                     _meshInstances[i] = Instantiate(snapshot.Character, rawImages[i].transform);
                     // Offset puts the model away from the visible UI. It is only seen through the
                     // render camera.
@@ -263,7 +262,7 @@ namespace Radial
                     string defaultState = "Idle";
                     if (type == RadialButtonType.Animation)
                     {
-                        defaultState = snapshot!.AnimationStateName;
+                        defaultState = snapshot.AnimationStateName;
                         // The pose is sampled this many seconds into the clip.
                         var time = snapshot.SnapshotTimeInSeconds;
                         newAnimator.Play(defaultState, 0, 0);
@@ -360,7 +359,7 @@ namespace Radial
         {
             // Unscaled time so the fade and scale still run while the game is paused. The final
             // state is set again on completion in case the tween is stopped early.
-            Sequence.Create(1, Sequence.SequenceCycleMode.Restart, Ease.Linear, true, default)
+            Sequence.Create(useUnscaledTime: true)
                 .Group(Tween.Alpha(canvasGroup, endValue: enable ? 1f : 0f, duration: 0.15f, useUnscaledTime: true))
                 .Group(Tween.Scale(transform, enable ? Vector3.one : Vector3.one * 1.05f, duration: 0.15f, useUnscaledTime: true))
                 .OnComplete(
