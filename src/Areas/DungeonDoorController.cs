@@ -48,7 +48,7 @@ namespace Areas
         {
             isOpen = false;
             currentTween.Stop();
-            currentTween = Tween.LocalRotation(doorJoint, new Vector3(0,0,0), doorRotationDuration);
+            currentTween = Tween.LocalRotation(doorJoint, Vector3.zero, doorRotationDuration);
         }
     }
 

@@ -196,7 +196,7 @@ namespace Radial
                 var camGo = _createdCameraObject = new GameObject("RadialMenuRenderCamera");
                 renderCamera = camGo.AddComponent<Camera>();
                 renderCamera.clearFlags = CameraClearFlags.SolidColor;
-                renderCamera.backgroundColor = new Color(0, 0, 0, 0);
+                renderCamera.backgroundColor = Color.clear;
                 // The camera draws only the UI layer, so the preview models are moved onto that
                 // layer further down.
                 renderCamera.cullingMask = 1 << LayerMask.NameToLayer("UI");

@@ -120,6 +120,7 @@ namespace UnityEngine
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public static Color clear => new(0, 0, 0, 0);
         public static Color white => new(1, 1, 1);
         public static Color red => new(1, 0, 0);
         public static Color blue => new(0, 0, 1);
